@@ -199,8 +199,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                 else
                     dest = Path.Combine(destFolder, name);
 
-                // The test is on the full path, not on the file name.
-                if (!file.StartsWith("Patch"))
+                if (!name.StartsWith("Patch"))
                     File.Copy(file, dest, true);
             }
             string[] folders = Directory.GetDirectories(sourceFolder);
