@@ -267,7 +267,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                     // The patch path prefix is swapped for the SDK Redist path, keeping any
                     // subfolders. For example "...\8.1\Themes" becomes
                     // "...\WinRT\8.1\SDK\Redist\CommonConfiguration\neutral\Themes".
-                    string destPath = file.Directory.ToString().Replace(folder + "\\" + winrtframeworkfolder, studiopath + "\\WinRT\\" + winrtframeworkfolder + "\\SDK\\Redist\\CommonConfiguration\\neutral");
+                    string destPath = file.Directory.ToString().Replace(dir.FullName, studiopath + "\\WinRT\\" + winrtframeworkfolder + "\\SDK\\Redist\\CommonConfiguration\\neutral");
 
                     if (!file.FullName.Contains(".dll"))
                     {
@@ -330,7 +330,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                     // Dll files are routed the same way, but to the SDK References folder.
                     if (file.FullName.Contains(".dll"))
                     {
-                        destPath = file.Directory.ToString().Replace(folder + "\\" + winrtframeworkfolder, studiopath + "\\WinRT\\" + winrtframeworkfolder + "\\SDK\\References\\CommonConfiguration\\neutral");
+                        destPath = file.Directory.ToString().Replace(dir.FullName, studiopath + "\\WinRT\\" + winrtframeworkfolder + "\\SDK\\References\\CommonConfiguration\\neutral");
                         if (!Directory.Exists(destPath) && !destPath.ToLower().Contains("sfchartdirectxextensions") && !destPath.ToLower().Contains("sfpdfviewer") && !destPath.ToLower().Contains("directxwrapper"))
                             Directory.CreateDirectory(destPath);
 
@@ -382,7 +382,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                     FileInfo[] files = dir.GetFiles("*.*", SearchOption.AllDirectories);
                     foreach (FileInfo file in files)
                     {
-                        string destPath = file.Directory.ToString().Replace(folder, studiopath + "\\SDK\\Redist\\CommonConfiguration\\neutral");
+                        string destPath = file.Directory.ToString().Replace(dir.FullName, studiopath + "\\SDK\\Redist\\CommonConfiguration\\neutral");
 
                         if (!file.FullName.Contains(".dll") && !file.Name.ToLower().Contains("syncfusion.chartcpp.winrt.winmd"))
                         {
@@ -421,7 +421,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
 
                         if (file.FullName.Contains(".dll"))
                         {
-                            destPath = file.Directory.ToString().Replace(folder, studiopath + "\\SDK\\References\\CommonConfiguration\\neutral");
+                            destPath = file.Directory.ToString().Replace(dir.FullName, studiopath + "\\SDK\\References\\CommonConfiguration\\neutral");
 
                             if (!Directory.Exists(destPath) && !destPath.ToLower().Contains("chartcpp") && !destPath.ToLower().Contains("sfchartdirectxextensions") && !destPath.ToLower().Contains("sfpdfviewer") && !destPath.ToLower().Contains("directxwrapper"))
                                 Directory.CreateDirectory(destPath);
@@ -507,7 +507,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                     {
                         // Redist subfolders keep their relative layout. Only the SDK prefix is
                         // replaced by "Assemblies for WinRT\<framework>".
-                        string destPath = file.Directory.ToString().Replace("WinRT\\" + winrtframeworkfolder + "\\SDK\\Redist\\CommonConfiguration\\neutral", "Assemblies for WinRT\\" + winrtframeworkfolder);
+                        string destPath = file.Directory.ToString().Replace(dir.FullName, studiopath + "Assemblies for WinRT\\" + winrtframeworkfolder);
 
                         if (!Directory.Exists(destPath))
                             Directory.CreateDirectory(destPath);
@@ -539,7 +539,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                         FileInfo[] files = dir.GetFiles("*.*", SearchOption.AllDirectories);
                         foreach (FileInfo file in files)
                         {
-                            string destPath = file.Directory.ToString().Replace("SDK\\Redist\\CommonConfiguration\\neutral", "Assemblies for WinRT");
+                            string destPath = file.Directory.ToString().Replace(dir.FullName, studiopath + "Assemblies for WinRT");
 
                             if (!Directory.Exists(destPath))
                                 Directory.CreateDirectory(destPath);
