@@ -650,9 +650,9 @@ namespace BackupPrecompiledFolderAndCurrentDate
                 string text = System.IO.File.ReadAllText(rollbackXmlFile);
 
                 string SearchText = _arg.PatchId;
-                // The patch id is used as a case-insensitive regular expression over the whole
-                // file, so a match inside a longer id also counts as present.
-                Match Found = Regex.Match(text, SearchText, RegexOptions.IgnoreCase);
+                // The patch id counts as present only as a whole entry of the Patch element's
+                // comma-separated list, compared case-insensitively.
+                Match Found = Regex.Match(text, "<Patch>(.*,)?" + Regex.Escape(SearchText) + "(,.*)?</Patch>", RegexOptions.IgnoreCase);
 
                 if (!Found.Success)
                 {

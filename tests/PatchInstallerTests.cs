@@ -49,6 +49,10 @@ namespace BackupPrecompiledFolderAndCurrentDate.Tests
 
                 install.Run("/Version:12.1.0.43", "/PatchId:P2");
                 Assert.Equal(rollback, install.Read(Rollback));
+
+                install.Add("Backup Assemblies/Patch/P/4.0/A.dll");
+                install.Run("/Version:12.1.0.43", "/PatchId:P");
+                Assert.Contains("<Patch>P1,P2,P</Patch>", install.Read(Rollback));
             }
         }
 
