@@ -53,8 +53,8 @@ namespace BackupPrecompiledFolderAndCurrentDate
                     studioPath = (string)rKey.GetValue("");
                 }
 
-                // Every failure from here on, including one while writing the rollback file, is
-                // swallowed. The process ends with no error reported.
+                // Every failure from here on, including one while writing the rollback file, ends
+                // the run with its message on standard error and exit code 1.
                 try
                 {
                     string backupAssembliesFolder = Path.Combine(studioPath, "Backup Assemblies");
@@ -86,8 +86,8 @@ namespace BackupPrecompiledFolderAndCurrentDate
                     // exists, an earlier run's copy is kept and not overwritten.
                     if (!Directory.Exists(sourceFolder + @"\Assemblies for WinRT"))
                     {
-                        // Any failure while reading or copying the WinRT backup is swallowed here,
-                        // so the MVC, Silverlight and patch steps below still run.
+                        // Any failure while reading or copying the WinRT backup is reported here,
+                        // with exit code 1, and the MVC, Silverlight and patch steps below still run.
                         try
                         {
                             if (_arg.Version[1].ToString() != ".")
@@ -115,6 +115,8 @@ namespace BackupPrecompiledFolderAndCurrentDate
                         }
                         catch (Exception ex)
                         {
+                            Console.Error.WriteLine(ex.Message);
+                            Environment.ExitCode = 1;
                         }
                     }
 
@@ -168,6 +170,8 @@ namespace BackupPrecompiledFolderAndCurrentDate
                 }
                 catch (Exception ex)
                 {
+                    Console.Error.WriteLine(ex.Message);
+                    Environment.ExitCode = 1;
                 }
             }
         }

@@ -43,10 +43,13 @@ namespace BackupPrecompiledFolderAndCurrentDate.Tests
             return File.Exists(full) ? File.ReadAllText(full) : null;
         }
 
-        public void Run(params string[] args) =>
-            Start("mono", "\"" + Path.Combine(Bin, "BackupPrecompiledFolderAndCurrentDate.exe") + "\" " + string.Join(" ", args));
+        public void Run(params string[] args) => Run(0, args);
 
-        void Start(string program, string arguments)
+        /// <summary>Runs the patch installer and checks that it ends with this exit code.</summary>
+        public void Run(int exitCode, params string[] args) =>
+            Start("mono", "\"" + Path.Combine(Bin, "BackupPrecompiledFolderAndCurrentDate.exe") + "\" " + string.Join(" ", args), exitCode);
+
+        void Start(string program, string arguments, int exitCode = 0)
         {
             var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, WorkingDirectory = root };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -54,7 +57,7 @@ namespace BackupPrecompiledFolderAndCurrentDate.Tests
             using (Process process = Process.Start(start))
             {
                 Assert.True(process.WaitForExit(60000), program + " did not end");
-                Assert.Equal(0, process.ExitCode);
+                Assert.Equal(exitCode, process.ExitCode);
             }
         }
 

@@ -28,6 +28,9 @@ namespace BackupPrecompiledFolderAndCurrentDate.Tests
                 Assert.Null(install.Read(pre + "A.VisualStudio.Design.dll"));
                 Assert.Null(install.Read(pre + "PatchNotes.txt"));
                 Assert.Equal("<CurrentlyInstalled>\r<PrecompiledAssemblies>Release</PrecompiledAssemblies>\r<Patch>P1</Patch>\r</CurrentlyInstalled>", install.Read(Rollback));
+
+                install.Run(1, "/Version:12.1.0.43", "/PatchId:P9");
+                Assert.DoesNotContain("P9", install.Read(Rollback));
             }
         }
 
