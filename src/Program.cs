@@ -647,11 +647,10 @@ namespace BackupPrecompiledFolderAndCurrentDate
             {
 
 
-                StringBuilder sf = new StringBuilder();
-                string newXmF = string.Empty;
+                string newXmlContent = string.Empty;
                 string line = string.Empty;
 
-                string text = System.IO.File.ReadAllText(rollbackXmlFile);
+                string text = File.ReadAllText(rollbackXmlFile);
 
                 string SearchText = _arg.PatchId;
                 // The patch id counts as present only as a whole entry of the Patch element's
@@ -689,7 +688,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                             // bare "\r" line breaks, like the first write.
                             if (line != "")
                             {
-                                newXmF = newXmF + "\r" + line;
+                                newXmlContent = newXmlContent + "\r" + line;
                             }
                         }
 
@@ -698,14 +697,14 @@ namespace BackupPrecompiledFolderAndCurrentDate
                         // The old file is deleted and recreated only after the reader is closed,
                         // because the reader holds it open.
                         File.Delete(rollbackXmlFile);
-                        StreamWriter writeFile = System.IO.File.CreateText(rollbackXmlFile);
-                        writeFile.WriteLine(newXmF.ToString());
+                        StreamWriter writeFile = File.CreateText(rollbackXmlFile);
+                        writeFile.WriteLine(newXmlContent);
                         writeFile.Close();
 
                     }
                     finally
                     {
-                        if (reader != null) ((IDisposable)reader).Dispose();
+                        if (reader != null) reader.Dispose();
                     }
                 }
             }
