@@ -224,13 +224,11 @@ namespace BackupPrecompiledFolderAndCurrentDate
                         {
                             if (Directory.Exists(folder + @"\8.0"))
                             {
-                                string winrtframeworkfolder = "8.0";
-                                CopyWinRTPatchAssembliesToInstalLocation(studioPath, folder, winrtframeworkfolder);
+                                CopyWinRTPatchAssembliesToInstalLocation(studioPath, folder, "8.0");
                             }
                             if (Directory.Exists(folder + @"\8.1"))
                             {
-                                string winrtframeworkfolder = "8.1";
-                                CopyWinRTPatchAssembliesToInstalLocation(studioPath, folder, winrtframeworkfolder);
+                                CopyWinRTPatchAssembliesToInstalLocation(studioPath, folder, "8.1");
                             }
                         }
                         // For 111 to 113 the WinRT folder has no framework subfolder, so an empty
@@ -239,8 +237,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
                             && (int.Parse(_arg.Version[0].ToString() + _arg.Version[1].ToString() + _arg.Version[3]) <= 113))
                         {
 
-                            string winrtframeworkfolder = string.Empty;
-                            CopyWinRTPatchAssembliesToInstalLocation(studioPath, folder, winrtframeworkfolder);
+                            CopyWinRTPatchAssembliesToInstalLocation(studioPath, folder, string.Empty);
                         }
                     }
                     
