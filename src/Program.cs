@@ -4,7 +4,6 @@ using System.Text;
 using System.IO;
 using BackupAssemblies;
 using Microsoft.Win32;
-using System.Windows;
 using System.Text.RegularExpressions;
 
 namespace BackupPrecompiledFolderAndCurrentDate
