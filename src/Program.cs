@@ -26,7 +26,7 @@ namespace BackupPrecompiledFolderAndCurrentDate
             if (_arg.Version != null)
             {
                 string version = _arg.Version;
-                string vsVersion = string.Empty;
+                string versionKeyPath = string.Empty;
 
                 // A 64-bit process, or a 32-bit process on 64-bit Windows (where
                 // PROCESSOR_ARCHITEW6432 is set), reads the Wow6432Node view of the suite's
@@ -34,14 +34,14 @@ namespace BackupPrecompiledFolderAndCurrentDate
                 if (8 == IntPtr.Size
                     || (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432"))))
                 {
-                    vsVersion = @"SOFTWARE\Wow6432Node\Syncfusion\Essential Suite\InstalledVersions\" + version;
+                    versionKeyPath = @"SOFTWARE\Wow6432Node\Syncfusion\Essential Suite\InstalledVersions\" + version;
                 }
                 else
                 {
-                    vsVersion = @"SOFTWARE\Syncfusion\Essential Suite\InstalledVersions\" + version;
+                    versionKeyPath = @"SOFTWARE\Syncfusion\Essential Suite\InstalledVersions\" + version;
                 }
 
-                RegistryKey rKey = Registry.LocalMachine.OpenSubKey(vsVersion);
+                RegistryKey rKey = Registry.LocalMachine.OpenSubKey(versionKeyPath);
 
 
                 // The install path is read only when a patch id was given. Otherwise studioPath
