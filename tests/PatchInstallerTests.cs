@@ -4,8 +4,8 @@ using Xunit;
 namespace BackupPrecompiledFolderAndCurrentDate.Tests
 {
     /// <summary>
-    /// One test a job of the patch installer. Each file that a test lays out holds its own path,
-    /// so a file read back tells where it came from.
+    /// Tests of the patch installer, one for each thing it does. Each file that a test lays out
+    /// holds its own path, so a file read back tells where it came from.
     /// </summary>
     public class PatchInstallerTests
     {
